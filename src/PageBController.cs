@@ -259,7 +259,7 @@ public class PageBController : MonoBehaviour
         DbAccess db = Database1.DbConnection();
         string query = "SELECT MAX(AnimeID) FROM Anime";
         IDataReader reader = db.ExecuteQuery(query);
-        int MaxId = int.Parse(reader["MAX(AnimeID)"].ToString());
+        int.TryParse(reader["MAX(AnimeID)"].ToString(), out int MaxId);
         db.CloseSqlConnection();
         return MaxId + 1;
     }
