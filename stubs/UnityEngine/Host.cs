@@ -208,6 +208,8 @@ namespace UnityEngine
             clipboard = null;
             Application.targetFrameRate = -1;
             NativeGallery.pickedPath = null;
+            ApplicationChrome.navigationBarState = ApplicationChrome.statusBarState = ApplicationChrome.States.Visible;
+            ApplicationChrome.navigationBarColor = ApplicationChrome.statusBarColor = 0;
         }
     }
 }
