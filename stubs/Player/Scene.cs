@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 internal class Scene
 {
-    internal GameObject manager, canvas, chartPage, prefabs;
+    internal GameObject manager, canvas, prefabs;
     internal ScrollRect listScroll;
 
     static readonly Color White = new Color(1, 1, 1);
@@ -33,10 +33,10 @@ internal class Scene
         GameObject home = Node("Home", pages);
         GameObject add = Node("Add", pages);
         GameObject list = Node("List", pages);
-        chartPage = Node("Chart", pages);
+        GameObject chart = Node("Chart", pages);
         GameObject detail = Node("Detail", pages);
         GameObject blank = Node("Blank", pages);
-        GameObject[] pageArray = { home, add, list, chartPage, detail, blank };
+        GameObject[] pageArray = { home, add, list, chart, detail, blank };
         foreach (GameObject page in pageArray) page.SetActive(false);
 
         GameManager gm = manager.AddComponent<GameManager>();

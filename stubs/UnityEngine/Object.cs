@@ -23,7 +23,7 @@ namespace UnityEngine
             return aNull || bNull ? aNull && bNull : ReferenceEquals(a, b);
         }
         public static bool operator !=(Object a, Object b) { return !(a == b); }
-        public override bool Equals(object other) { return this == other as Object; }
+        public override bool Equals(object other) { return (other == null || other is Object) && this == other as Object; }
         public override int GetHashCode() { return base.GetHashCode(); }
 
         /// <summary>Copies the object's whole GameObject tree into the scene, live at once.</summary>
