@@ -111,7 +111,7 @@ namespace UnityEngine
                 foreach (Component c in o.components.ToArray())
                 {
                     var b = c as MonoBehaviour;
-                    if (b != null && !b.destroyed && ReferenceEquals(b.gameObject, o)) b.Sync();
+                    if (b != null) b.Sync();
                 }
             }
         }
@@ -188,13 +188,9 @@ namespace UnityEngine
             foreach (GameObject o in objects)
             {
                 o.destroyed = true;
-                foreach (Component c in o.components.ToArray())
-                {
-                    c.destroyed = true;
-                    var b = c as MonoBehaviour;
-                    if (b != null) b.Sync();
-                }
+                foreach (Component c in o.components) c.destroyed = true;
             }
+            Refresh(go);
             go.transform.parentValue = null;
         }
 
