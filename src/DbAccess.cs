@@ -5,7 +5,7 @@
  * command on the shared connection and returns its reader. Values are bound as @p0, @p1 …
  * parameters, while table, column, operator and sort names are pasted into the text as given. The
  * latest command and reader are kept in fields so CloseSqlConnection can dispose them together
- * with the connection.
+ * with the connection; each new query disposes the previous pair first.
  */
 using UnityEngine;
 using Mono.Data.Sqlite;
@@ -29,7 +29,7 @@ public class DbAccess
 
     /// <summary>
     /// Holds the reader of the most recent query, as dbCommand holds its command; each new query
-    /// replaces both, and CloseSqlConnection disposes only this latest pair.
+    /// disposes both before replacing them, and CloseSqlConnection disposes the latest pair.
     /// </summary>
     private SqliteDataReader reader;
     /// <summary>
@@ -83,6 +83,23 @@ public class DbAccess
         dbConnection = null;
     }
 
+    /// <summary>
+    /// 释放上一条查询的读取器和命令
+    /// </summary>
+    private void ReleaseQuery()
+    {
+        if (reader != null)
+        {
+            reader.Dispose();
+        }
+        reader = null;
+        if (dbCommand != null)
+        {
+            dbCommand.Dispose();
+        }
+        dbCommand = null;
+    }
+
 
     /// <summary>
     /// 创建查询
@@ -91,10 +108,10 @@ public class DbAccess
     /// <returns></returns>
     public SqliteDataReader ExecuteQuery(string sqlQuery)
     {
-        // Exceptions are only logged; the return value is the reader field as it stands after the
-        // attempt.
+        // Exceptions are only logged, and a failed query returns null.
         try
         {
+            ReleaseQuery();
             dbCommand = dbConnection.CreateCommand();
             dbCommand.CommandText = sqlQuery;
             reader = dbCommand.ExecuteReader();
@@ -117,6 +134,7 @@ public class DbAccess
     {
         try
         {
+            ReleaseQuery();
             dbCommand = dbConnection.CreateCommand();
             dbCommand.CommandText = sqlQuery;
             for (int i = 0; i < parameters.Length; i++)

@@ -92,6 +92,13 @@ public class PageBController : MonoBehaviour
 
     void ClearInput()
     {
+        //释放已选取的封面
+        Sprite cover = divs[0].GetChild(0).GetComponent<Image>().sprite;
+        if (cover != null)
+        {
+            Destroy(cover.texture);
+            Destroy(cover);
+        }
         divs[0].GetChild(0).GetComponent<Image>().sprite = null;
         divs[0].GetChild(1).GetChild(1).GetComponent<InputField>().text = "";
         divs[0].GetChild(2).GetChild(1).GetComponent<InputField>().text = "";
@@ -160,7 +167,7 @@ public class PageBController : MonoBehaviour
             }
         }
         string score = divs[2].GetChild(0).GetChild(1).GetComponent<InputField>().text;//评分检查
-        if (score.Length > 3) //评分限定范围在0-10（满分10）
+        if (score.Length > 3 || score.Length != 0 && !(uint.TryParse(score, out uint scoreValue) && scoreValue <= 100)) //评分限定范围在0-10（满分10，存为十倍，如85即8.5分）
         {
             GameManager._instance.WarningBar("请检查评分格式");
             return false;
@@ -290,9 +297,19 @@ public class PageBController : MonoBehaviour
                 }
                 // 将Texture2D转Sprite
                 Texture2D TextureDistinct = DuplicateTexture(texture); // 创建一张图片的副本，用于后续操作
-                TextureDistinct = ScaleTexture(TextureDistinct);//图片压缩
-                TextureDistinct = ScaleTextureCutOut(TextureDistinct); //对图片进行拉伸裁剪，符合365*500的格式
+                Destroy(texture);
+                Texture2D TextureScaled = ScaleTexture(TextureDistinct);//图片压缩
+                Destroy(TextureDistinct);
+                TextureDistinct = ScaleTextureCutOut(TextureScaled); //对图片进行拉伸裁剪，符合365*500的格式
+                Destroy(TextureScaled);
                 Sprite generatedSprite = Sprite.Create(TextureDistinct, new Rect(0f, 0f, TextureDistinct.width, TextureDistinct.height), new Vector2(.5f, .5f));
+                //释放上一次选取的封面
+                Sprite oldCover = divs[0].GetChild(0).GetComponent<Image>().sprite;
+                if (oldCover != null)
+                {
+                    Destroy(oldCover.texture);
+                    Destroy(oldCover);
+                }
                 divs[0].GetChild(0).GetComponent<Image>().sprite = generatedSprite;
             }
         }, "", "image/*");
@@ -313,7 +330,7 @@ public class PageBController : MonoBehaviour
     //Sprite转byte[] 用于存储到数据库
     byte[] Sprite2Bytes(Sprite sprite)
     {
-        byte[] bytes = DuplicateTexture(sprite.texture).EncodeToJPG();
+        byte[] bytes = sprite.texture.EncodeToJPG();
         return bytes;
     }
     Vector2Int croppedResolution = new Vector2Int(365, 500); // 设置压缩后的图片大小

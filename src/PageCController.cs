@@ -403,19 +403,19 @@ public class PageCController : MonoBehaviour
 
             case "观看时间":
                 if (filterCondition.progress_ == "已看完"){
-                    queryString += " ORDER BY CASE WHEN EndDate is \"\"or NULL then 1 else 0 end,EndDate DESC";
+                    queryString += " ORDER BY CASE WHEN EndDate is \"\" or EndDate is NULL then 1 else 0 end,EndDate DESC";
                 }else{
-                    queryString += " ORDER BY CASE WHEN StartDate is \"\"or NULL then 1 else 0 end,StartDate DESC";
+                    queryString += " ORDER BY CASE WHEN StartDate is \"\" or StartDate is NULL then 1 else 0 end,StartDate DESC";
                 }
                 break;
             case "发布时间":
-                queryString += " ORDER BY CASE WHEN ReleaseDate is \"\"or NULL then 1 else 0 end,ReleaseDate DESC";
+                queryString += " ORDER BY CASE WHEN ReleaseDate is \"\" or ReleaseDate is NULL then 1 else 0 end,ReleaseDate DESC";
                 break;
             case "剧集":
-                queryString += " ORDER BY CASE WHEN Series is \"\"or NULL then 1 else 0 end,Series ASC";
+                queryString += " ORDER BY CASE WHEN Series is \"\" or Series is NULL then 1 else 0 end,Series ASC";
                 break;
             case "评分":
-                queryString += " ORDER BY CASE WHEN Score is \"\"or NULL then 1 else 0 end,Score DESC";
+                queryString += " ORDER BY CASE WHEN Score is \"\" or Score is NULL then 1 else 0 end,Score DESC";
                 break;
 
         }
@@ -469,7 +469,7 @@ public class PageCController : MonoBehaviour
             string Episode_DB = dataReader["Episode"].ToString();
             string StartDate_DB = dataReader["StartDate"].ToString();
             string EndDate_DB = dataReader["EndDate"].ToString();
-            byte[] Image_DB = (Byte[])dataReader["Image"];
+            byte[] Image_DB = dataReader["Image"] as byte[];
 
 
 
@@ -486,7 +486,7 @@ public class PageCController : MonoBehaviour
             animeEntry.transform.localScale = new Vector3(1, 1, 1);
 
             //番剧封面
-            if (Image_DB.Length != 0 && Image_DB != null)
+            if (Image_DB != null && Image_DB.Length != 0)
             {
                 Texture2D texture = new Texture2D(350, 480);
                 texture.LoadImage(Image_DB);
@@ -681,6 +681,13 @@ public class PageCController : MonoBehaviour
         PageNum = 0;
         while (comicList.transform.childCount != 1)
         {
+            //释放封面的贴图和Sprite
+            Sprite cover = comicList.transform.GetChild(comicList.transform.childCount - 1).GetChild(0).GetComponent<Image>().sprite;
+            if (cover != null)
+            {
+                Destroy(cover.texture);
+                Destroy(cover);
+            }
             DestroyImmediate(comicList.transform.GetChild(comicList.transform.childCount - 1).gameObject);
         }
     }

@@ -2,7 +2,8 @@
  * Builds a looping carousel from sprites and strings. Start clones one item per sprite,
  * CalculatePos precomputes one slot (x, scale, order) per item, and SetItemData places each item
  * in its slot. Change shifts every item's PosId and moves the item to the slot it now names. Items
- * call Change back, and a coroutine started in OnEnable calls it every five seconds.
+ * call Change back, and a coroutine started in OnEnable (stopped in OnDisable) calls it every
+ * five seconds.
  */
 using UnityEngine;
 using UnityEngine.UI;
@@ -96,6 +97,12 @@ public class RotationImage2D : MonoBehaviour
     {
         // 启动协程并传递要执行的函数
         StartCoroutine(ExecuteFunctionAfterDelay());
+    }
+
+    private void OnDisable()
+    {
+        // 组件被禁用时协程不会自动停止，停止后由OnEnable重新启动
+        StopAllCoroutines();
     }
 
     /// <summary>

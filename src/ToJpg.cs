@@ -21,8 +21,8 @@ public class ToJpg : MonoBehaviour
         while (sqlR.Read())
         {
             int AnimeID = int.Parse(sqlR["AnimeID"].ToString());
-            byte[] Image = (byte[])sqlR["Image"];
-            if (Image.Length!=0&&Image!=null)
+            byte[] Image = sqlR["Image"] as byte[];
+            if (Image!=null&&Image.Length!=0)
             {
                 Texture2D texture2D = ByteToSprite(Image);
                 string updateQuery = "Update Anime Set Image = ? Where AnimeID = ?";
@@ -32,6 +32,7 @@ public class ToJpg : MonoBehaviour
                 dbAccess.dbCommand.Parameters.AddWithValue("@Image",Sprite2Bytes(texture2D));
                 dbAccess.dbCommand.Parameters.AddWithValue("@AnimeID",AnimeID);
                 dbAccess.dbCommand.ExecuteNonQuery();
+                Destroy(texture2D);
                 count+=1;
             }
         }

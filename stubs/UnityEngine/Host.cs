@@ -179,7 +179,13 @@ namespace UnityEngine
                 if (b != null) b.Sync();
                 return;
             }
-            GameObject go = component != null ? component.gameObject : (GameObject)obj;
+            GameObject go = component != null ? component.gameObject : obj as GameObject;
+            if (go == null)
+            {
+                // An asset such as a texture or a sprite: it only stops existing.
+                obj.destroyed = true;
+                return;
+            }
             var objects = new List<GameObject>();
             Collect(go, objects, false);
             Transform parent = go.transform.parentValue;

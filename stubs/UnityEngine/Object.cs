@@ -186,6 +186,8 @@ namespace UnityEngine
             Host.Step(this, r);
         }
 
+        public void StopAllCoroutines() { routines.Clear(); }
+
         /// <summary>Calls Awake once and OnEnable at each activation; OnDisable when no longer live.</summary>
         internal void Sync()
         {

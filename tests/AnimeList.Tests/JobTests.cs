@@ -33,9 +33,10 @@ public class JobTests
     {
         using (var app = new App())
         {
-            app.AddShow(1, "A");
+            app.AddShow(1, "A", image: App.Png(365, 500));
             app.Start().Run("tap " + App.Home + "0/Detail/Button", "tap NavBar/Tab0");
             Assert.True(app.Shown("Pages/Detail"));
+            Texture2D homeCover = Cover(app, App.Home + "0/Cover"), detailCover = Cover(app, "Pages/Detail/Cover");
             string[] titles = { "追番主页", "添加番剧", "番剧列表", "番剧图表" };
             foreach (int tab in new[] { 1, 2, 3, 0 })
             {
@@ -44,8 +45,14 @@ public class JobTests
                 Assert.Equal(Enumerable.Range(0, 6).Select(i => i == tab), Enumerable.Range(0, 6).Select(i => app.Shown("Pages/" + i)));
                 Assert.Equal(Selected, app.Find("NavBar/Tab" + tab + "/Label").GetComponent<Text>().color);
             }
+            app.Run("tap " + App.Home + "0/Detail/Button");
+            Assert.True(homeCover == null && detailCover == null);
+            Assert.NotNull(Cover(app, App.Home + "0/Cover"));
+            Assert.NotNull(Cover(app, "Pages/Detail/Cover"));
         }
     }
+
+    static Texture2D Cover(App app, string path) { return app.Find(path).GetComponent<UnityEngine.UI.Image>().sprite.texture; }
 
     [Fact]
     public void HomeListsShowsInProgressNewestFirstWithFormattedTexts()
@@ -136,7 +143,12 @@ public class JobTests
                 "tap " + App.Form + "Tags/Tags2/1/Button", "type " + App.Form + "Brief 简介");
             Assert.Equal(DateTime.Now.ToString("yyyyMM"), app.Find(App.Head + "Release/Input").GetComponent<InputField>().text);
             Assert.Equal(DateTime.Now.ToString("yyyyMMdd"), app.Find(App.Head + "End/Input").GetComponent<InputField>().text);
+            Texture2D firstPick = Cover(app, App.Head + "Cover");
+            app.Run("tap " + App.Head + "Cover");
+            Texture2D secondPick = Cover(app, App.Head + "Cover");
+            Assert.True(firstPick == null);
             app.Run("tap Pages/Add/Buttons/Save/Button");
+            Assert.True(secondPick == null);
             Assert.Equal("已添加番剧信息", app.Notice());
             Assert.Equal("1|葬送的芙莉莲|已看完|战斗;恋爱|95|剧场版|3|简介|芙莉莲",
                 app.Value("SELECT AnimeID||'|'||AnimeName||'|'||Progress||'|'||AnimeTag||'|'||Score||'|'||Pattern||'|'||Episode||'|'||Brief||'|'||Series FROM Anime"));
@@ -157,11 +169,14 @@ public class JobTests
     {
         using (var app = new App())
         {
-            for (int i = 1; i <= 12; i++) app.AddShow(i, "番" + i, start: "202401" + (10 + i), series: i == 5 ? "系列" : "", pattern: i == 3 ? "剧场版" : "番剧");
+            for (int i = 1; i <= 12; i++) app.AddShow(i, "番" + i, start: "202401" + (10 + i), series: i == 5 ? "系列" : "", pattern: i == 3 ? "剧场版" : "番剧",
+                image: i == 12 ? App.Png(365, 500) : null);
             app.AddShow(13, "Done", progress: "已看完");
+            app.Sql("AnimeList.db", "UPDATE Anime SET Image = NULL WHERE AnimeID = 11");
             app.Start().Run("tap NavBar/Tab2");
             Assert.Equal("共有12条记录", app.Notice());
             Assert.Equal(11, app.Find(App.List).transform.childCount);
+            Texture2D cover = Cover(app, App.List + "1/Cover");
             Assert.Equal("番12", app.Text(App.List + "1/Name"));
             app.Run("scroll 0.05");
             Assert.Equal(13, app.Find(App.List).transform.childCount);
@@ -170,6 +185,7 @@ public class JobTests
             Assert.Equal(1, app.player.scene.listScroll.verticalNormalizedPosition);
             Assert.False(app.Shown("Pages/List/BackToTop"));
             app.Run("tap " + App.Filter + "Pattern/Scroll/Viewport/List/2/Button");
+            Assert.True(cover == null);
             Assert.Equal("番3", app.Text(App.List + "1/Name"));
             Assert.Equal(2, app.Find(App.List).transform.childCount);
             app.Run("tap " + App.Filter + "Pattern/Scroll/Viewport/List/0/Button", "type " + App.Filter + "SearchBar/Search 系列");
@@ -226,6 +242,8 @@ public class JobTests
         {
             app.AddShow(1, "Png", image: App.Png(40, 50));
             app.AddShow(2, "None");
+            app.AddShow(3, "Null");
+            app.Sql("AnimeList.db", "UPDATE Anime SET Image = NULL WHERE AnimeID = 3");
             app.Start("--tojpg");
             byte[] cover = (byte[])app.Value("SELECT Image FROM Anime WHERE AnimeID = 1");
             Assert.Equal(new byte[] { 0xFF, 0xD8 }, cover.Take(2));
@@ -285,6 +303,7 @@ public class JobTests
             reader = db.ExecuteQuery("SELECT group_concat(id) FROM T");
             Assert.True(reader.Read());
             Assert.Equal("2", reader[0].ToString());
+            Assert.Null(db.ExecuteQuery("SELECT missing FROM T"));
             Assert.Throws<SqliteException>(() => db.SelectWhere("T", new[] { "id" }, new[] { "id" }, new[] { "=", "=" }, new[] { "1" }, "id"));
             Assert.Throws<SqliteException>(() => db.SelectFullWhere("T", new[] { "id" }, new[] { "=" }, new[] { "1", "2" }));
             db.CloseSqlConnection();
