@@ -24,12 +24,12 @@ public class ToJpg : MonoBehaviour
             byte[] Image = sqlR["Image"] as byte[];
             if (Image!=null&&Image.Length!=0)
             {
-                Texture2D texture2D = ByteToSprite(Image);
+                Texture2D texture2D = BytesToTexture(Image);
                 string updateQuery = "Update Anime Set Image = ? Where AnimeID = ?";
                 dbAccess.dbCommand = new SqliteCommand(updateQuery, dbAccess.dbConnection);
                 // The values are added in the same order as the two ? placeholders, Image first
                 // and then AnimeID.
-                dbAccess.dbCommand.Parameters.AddWithValue("@Image",Sprite2Bytes(texture2D));
+                dbAccess.dbCommand.Parameters.AddWithValue("@Image",Texture2Bytes(texture2D));
                 dbAccess.dbCommand.Parameters.AddWithValue("@AnimeID",AnimeID);
                 dbAccess.dbCommand.ExecuteNonQuery();
                 Destroy(texture2D);
@@ -40,15 +40,15 @@ public class ToJpg : MonoBehaviour
         print("已转换"+count.ToString());
     }
 
-    Texture2D ByteToSprite(byte[] input)
+    Texture2D BytesToTexture(byte[] input)
     {
         // LoadImage resizes the texture to the decoded image, so 350x480 is only a starting size.
-        Texture2D texuter2D = new Texture2D(350, 480);
-        texuter2D.LoadImage(input);
-        return texuter2D;
+        Texture2D texture2D = new Texture2D(350, 480);
+        texture2D.LoadImage(input);
+        return texture2D;
     }
 
-    byte[] Sprite2Bytes(Texture2D texture)
+    byte[] Texture2Bytes(Texture2D texture)
     {
         return texture.EncodeToJPG();
     }
