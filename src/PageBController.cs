@@ -129,7 +129,6 @@ public class PageBController : MonoBehaviour
 
     public bool GetInput()
     {
-        bool flag = true;
         string animeName = divs[0].GetChild(1).GetChild(1).GetComponent<InputField>().text;
         if (animeName.Length == 0)
         {
@@ -137,8 +136,7 @@ public class PageBController : MonoBehaviour
             return false;
         }
         animeInfoAdd.AnimeName = animeName;
-        string series = divs[0].GetChild(2).GetChild(1).GetComponent<InputField>().text;
-        animeInfoAdd.Series = series;
+        animeInfoAdd.Series = divs[0].GetChild(2).GetChild(1).GetComponent<InputField>().text;
         string ReleaseDate = divs[0].GetChild(3).GetChild(1).GetComponent<InputField>().text;  // 发布日期
         if (ReleaseDate.Length != 0 && ReleaseDate.Length != 6)
         {
@@ -152,8 +150,7 @@ public class PageBController : MonoBehaviour
         {
             if(ProgressList.GetChild(i).GetChild(0).GetComponent<Text>().color == ProgressColor)
             {
-                string Progress = ProgressList.GetChild(i).GetChild(0).GetComponent<Text>().text;
-                animeInfoAdd.Progress = Progress;
+                animeInfoAdd.Progress = ProgressList.GetChild(i).GetChild(0).GetComponent<Text>().text;
             }
         }
         Transform PatternList = divs[2].GetChild(3).GetChild(1).GetChild(0).GetChild(0).transform;//状态
@@ -162,8 +159,7 @@ public class PageBController : MonoBehaviour
         {
             if (PatternList.GetChild(i).GetChild(0).GetComponent<Text>().color == PatternColor)
             {
-                string Pattern = PatternList.GetChild(i).GetChild(0).GetComponent<Text>().text;
-                animeInfoAdd.Pattern = Pattern;
+                animeInfoAdd.Pattern = PatternList.GetChild(i).GetChild(0).GetComponent<Text>().text;
             }
         }
         string score = divs[2].GetChild(0).GetChild(1).GetComponent<InputField>().text;//评分检查
@@ -223,9 +219,8 @@ public class PageBController : MonoBehaviour
             return false;
         }
         animeInfoAdd.AnimeTag = tag;
-        string Brief = divs[2].GetChild(5).GetComponent<InputField>().text;  // 简介
-        animeInfoAdd.Brief = Brief;
-        return flag;
+        animeInfoAdd.Brief = divs[2].GetChild(5).GetComponent<InputField>().text;  // 简介
+        return true;
     }
 
     public GameObject filterOption;
@@ -236,8 +231,8 @@ public class PageBController : MonoBehaviour
         animeInfoAdd.AnimeID = GetMaxId();
         string createQuery = "insert into Anime (AnimeID,AnimeName,Progress,AnimeTag,Score,ReleaseDate,Pattern,Episode,StartDate,EndDate,Brief,Series)" +
             " values (@AnimeID,@AnimeName,@Progress,@AnimeTag,@Score,@ReleaseDate,@Pattern,@Episode,@StartDate,@EndDate,@Brief,@Series)";
-        DbHelper Database1 = new DbHelper();
-        DbAccess db = Database1.DbConnection();
+        DbHelper dbHelper = new DbHelper();
+        DbAccess db = dbHelper.DbConnection();
         db.dbCommand = new SqliteCommand(createQuery, db.dbConnection);
         db.dbCommand.Parameters.AddWithValue("@AnimeID", animeInfoAdd.AnimeID);
         db.dbCommand.Parameters.AddWithValue("@AnimeName", animeInfoAdd.AnimeName ?? "");
@@ -262,8 +257,8 @@ public class PageBController : MonoBehaviour
     }
     int GetMaxId()
     {
-        DbHelper Database1 = new DbHelper();
-        DbAccess db = Database1.DbConnection();
+        DbHelper dbHelper = new DbHelper();
+        DbAccess db = dbHelper.DbConnection();
         string query = "SELECT MAX(AnimeID) FROM Anime";
         IDataReader reader = db.ExecuteQuery(query);
         int.TryParse(reader["MAX(AnimeID)"].ToString(), out int MaxId);
@@ -272,10 +267,10 @@ public class PageBController : MonoBehaviour
     }
     public void ImgInputDB(Sprite sprite, int AnimeID)
     {
-        DbHelper Database1 = new DbHelper();
-        DbAccess db = Database1.DbConnection();
-        string Change = "Update Anime Set Image = ? Where AnimeID = ?";
-        db.dbCommand = new SqliteCommand(Change, db.dbConnection);
+        DbHelper dbHelper = new DbHelper();
+        DbAccess db = dbHelper.DbConnection();
+        string updateQuery = "Update Anime Set Image = ? Where AnimeID = ?";
+        db.dbCommand = new SqliteCommand(updateQuery, db.dbConnection);
         db.dbCommand.Parameters.AddWithValue("@Image", Sprite2Bytes(sprite));//二进制存储图片
         db.dbCommand.Parameters.AddWithValue("@AnimeID", AnimeID);
         db.dbCommand.ExecuteNonQuery();
@@ -320,18 +315,17 @@ public class PageBController : MonoBehaviour
         Graphics.Blit(source, renderTex);
         RenderTexture previous = RenderTexture.active;
         RenderTexture.active = renderTex;
-        Texture2D readableText = new Texture2D(source.width, source.height);
-        readableText.ReadPixels(new Rect(0, 0, renderTex.width, renderTex.height), 0, 0);
-        readableText.Apply();
+        Texture2D readableTexture = new Texture2D(source.width, source.height);
+        readableTexture.ReadPixels(new Rect(0, 0, renderTex.width, renderTex.height), 0, 0);
+        readableTexture.Apply();
         RenderTexture.active = previous;
         RenderTexture.ReleaseTemporary(renderTex);
-        return readableText;
+        return readableTexture;
     }
     //Sprite转byte[] 用于存储到数据库
     byte[] Sprite2Bytes(Sprite sprite)
     {
-        byte[] bytes = sprite.texture.EncodeToJPG();
-        return bytes;
+        return sprite.texture.EncodeToJPG();
     }
     Vector2Int croppedResolution = new Vector2Int(365, 500); // 设置压缩后的图片大小
     public Texture2D ScaleTextureCutOut(Texture2D originalTexture)
@@ -341,7 +335,7 @@ public class PageBController : MonoBehaviour
         float startPixelsX;
         float startPixelsY;
         // 调整原图大小，并不是直接图片压缩
-        if ((float)originalTexture.width / originalTexture.height >= 365F / 500F)
+        if ((float)originalTexture.width / originalTexture.height >= (float)croppedResolution.x / croppedResolution.y)
         {
             ratioY = (float)croppedResolution.y / originalTexture.height;
             ratioX = ratioY;
@@ -355,7 +349,7 @@ public class PageBController : MonoBehaviour
             startPixelsX = 0;
             startPixelsY = (originalTexture.height - croppedResolution.y) / 2F;
         }
-        var scaledTexture = new Texture2D(Mathf.CeilToInt(croppedResolution.x), Mathf.CeilToInt(croppedResolution.y));
+        var scaledTexture = new Texture2D(croppedResolution.x, croppedResolution.y);
         var maxXCoord = originalTexture.width - 1;
         var maxYCoord = originalTexture.height - 1;
         for (var y = 0; y < scaledTexture.height; ++y)
@@ -417,13 +411,11 @@ public class PageBController : MonoBehaviour
             scaledY = ratio * source.height;
         }
         Texture2D result = new Texture2D((int)scaledX, (int)scaledY,source.format, false);
-        float incX = 1f / scaledX;
-        float incY = 1f / scaledY;
         for (int i = 0; i < result.height; ++i)
         {
             for (int j = 0; j < result.width; ++j)
             {
-                Color newColor = source.GetPixelBilinear((float)j / (float)result.width, (float)i / (float)result.height);
+                Color newColor = source.GetPixelBilinear((float)j / result.width, (float)i / result.height);
                 result.SetPixel(j, i, newColor);
             }
         }

@@ -55,7 +55,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public static int CeilToInt(float f) { return (int)Math.Ceiling(f); }
         public static int FloorToInt(float f) { return (int)Math.Floor(f); }
         public static int Min(int a, int b) { return Math.Min(a, b); }
         public static float Clamp01(float value) { return value < 0 ? 0 : value > 1 ? 1 : value; }
