@@ -20,27 +20,27 @@ public class DbHelper : MonoBehaviour
         {
             if (Application.isEditor)
             {
-                string dbuser = Application.streamingAssetsPath + @"/" + "AnimeList_pub.db";
-                return new DbAccess("data source= " + dbuser);
+                string dbPath = Application.streamingAssetsPath + @"/" + "AnimeList_pub.db";
+                return new DbAccess("data source= " + dbPath);
             }
             else
             {
-                string dbuser = Application.persistentDataPath + @"/" + "AnimeList_pub.db";
+                string dbPath = Application.persistentDataPath + @"/" + "AnimeList_pub.db";
                 CopyDB("AnimeList_pub.db");
-                return new DbAccess("URI=file:" + dbuser);
+                return new DbAccess("URI=file:" + dbPath);
             }
         }
         else
         {
             if (Application.isEditor)
             {
-                string dbuser = Application.streamingAssetsPath + @"/" + "AnimeList.db";
-                return new DbAccess("data source= " + dbuser);
+                string dbPath = Application.streamingAssetsPath + @"/" + "AnimeList.db";
+                return new DbAccess("data source= " + dbPath);
             }
             else
             {
-                string dbuser = Application.persistentDataPath + @"/" + "AnimeList.db";
-                return new DbAccess("URI=file:" + dbuser);
+                string dbPath = Application.persistentDataPath + @"/" + "AnimeList.db";
+                return new DbAccess("URI=file:" + dbPath);
             }
         }
         
