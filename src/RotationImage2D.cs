@@ -155,7 +155,7 @@ public class RotationImage2D : MonoBehaviour
             item.SetParent(transform);
             item.SetSprite(sprites[i]);
             item.SetText(strings[i]);
-            item.SetAction(new Action<float>(Change));
+            item.SetAction(Change);
             item.SetRect(itemSize);
             itemList.Add(item);
 

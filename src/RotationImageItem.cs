@@ -140,8 +140,7 @@ public class RotationImageItem : MonoBehaviour, IDragHandler, IEndDragHandler
     {
         // Example: PosId 0, symbol -1, total 5 gives -1, lifted to 4; PosId 4, symbol 1 gives 5 %
         // 5 = 0. total must be non-zero.
-        int posId = PosId;
-        posId += symbol;
+        int posId = PosId + symbol;
         if(posId < 0)
         {
             posId += total;

@@ -8,7 +8,7 @@ using UnityEngine.UI;
 
 public class Warning : MonoBehaviour
 {
-    private float imgAlpha = 180 + 180;
+    private float imgAlpha = 360;
     public int alphaSpeed = 200;
 
     void Update()
@@ -18,8 +18,8 @@ public class Warning : MonoBehaviour
             imgAlpha -= alphaSpeed * Time.deltaTime;
             if (imgAlpha <= 210)
             {
-                transform.gameObject.GetComponent<Image>().color = new Color(80 / 255.0f, 80 / 255.0f, 80 / 255.0f, imgAlpha / 255.0f);
-                transform.gameObject.transform.GetChild(0).GetComponent<Text>().color = new Color(1, 1, 1, imgAlpha / 255.0f);
+                GetComponent<Image>().color = new Color(80 / 255.0f, 80 / 255.0f, 80 / 255.0f, imgAlpha / 255.0f);
+                transform.GetChild(0).GetComponent<Text>().color = new Color(1, 1, 1, imgAlpha / 255.0f);
             }
         }
         else
