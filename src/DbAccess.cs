@@ -64,18 +64,9 @@ public class DbAccess
     /// </summary>
     public void CloseSqlConnection()
     {
-        // Releases the command, then the reader, then the connection, and resets each field to
-        // null so a second call finds nothing to release.
-        if (dbCommand != null)
-        {
-            dbCommand.Dispose();
-        }
-        dbCommand = null;
-        if (reader != null)
-        {
-            reader.Dispose();
-        }
-        reader = null;
+        // Releases the reader and command, then the connection, and resets each field to null so
+        // a second call finds nothing to release.
+        ReleaseQuery();
         if (dbConnection != null)
         {
             dbConnection.Close();
