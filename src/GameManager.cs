@@ -92,4 +92,14 @@ public class GameManager : MonoBehaviour
             DestroyImmediate(obj);
         }
     }
+
+    //释放封面的Sprite及其贴图
+    public void DestroySprite(Sprite sprite)
+    {
+        if (sprite != null)
+        {
+            Destroy(sprite.texture);
+            Destroy(sprite);
+        }
+    }
 }

@@ -93,12 +93,7 @@ public class PageBController : MonoBehaviour
     void ClearInput()
     {
         //释放已选取的封面
-        Sprite cover = divs[0].GetChild(0).GetComponent<Image>().sprite;
-        if (cover != null)
-        {
-            Destroy(cover.texture);
-            Destroy(cover);
-        }
+        GameManager._instance.DestroySprite(divs[0].GetChild(0).GetComponent<Image>().sprite);
         divs[0].GetChild(0).GetComponent<Image>().sprite = null;
         divs[0].GetChild(1).GetChild(1).GetComponent<InputField>().text = "";
         divs[0].GetChild(2).GetChild(1).GetComponent<InputField>().text = "";
@@ -299,12 +294,7 @@ public class PageBController : MonoBehaviour
                 Destroy(TextureScaled);
                 Sprite generatedSprite = Sprite.Create(TextureDistinct, new Rect(0f, 0f, TextureDistinct.width, TextureDistinct.height), new Vector2(.5f, .5f));
                 //释放上一次选取的封面
-                Sprite oldCover = divs[0].GetChild(0).GetComponent<Image>().sprite;
-                if (oldCover != null)
-                {
-                    Destroy(oldCover.texture);
-                    Destroy(oldCover);
-                }
+                GameManager._instance.DestroySprite(divs[0].GetChild(0).GetComponent<Image>().sprite);
                 divs[0].GetChild(0).GetComponent<Image>().sprite = generatedSprite;
             }
         }, "", "image/*");

@@ -682,12 +682,7 @@ public class PageCController : MonoBehaviour
         while (comicList.transform.childCount != 1)
         {
             //释放封面的贴图和Sprite
-            Sprite cover = comicList.transform.GetChild(comicList.transform.childCount - 1).GetChild(0).GetComponent<Image>().sprite;
-            if (cover != null)
-            {
-                Destroy(cover.texture);
-                Destroy(cover);
-            }
+            GameManager._instance.DestroySprite(comicList.transform.GetChild(comicList.transform.childCount - 1).GetChild(0).GetComponent<Image>().sprite);
             DestroyImmediate(comicList.transform.GetChild(comicList.transform.childCount - 1).gameObject);
         }
     }

@@ -30,12 +30,7 @@ public class PageEController : MonoBehaviour
         sql.CloseSqlConnection();
 
         //封面：先释放上一次打开时创建的贴图和Sprite
-        Sprite oldCover = transform.GetChild(1).GetComponent<Image>().sprite;
-        if (oldCover != null)
-        {
-            Destroy(oldCover.texture);
-            Destroy(oldCover);
-        }
+        GameManager._instance.DestroySprite(transform.GetChild(1).GetComponent<Image>().sprite);
         if (animeInfo.Image == null || animeInfo.Image.Length == 0)
         {
             transform.GetChild(1).GetComponent<Image>().sprite = null;
